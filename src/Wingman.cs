@@ -1,0 +1,245 @@
+using GTA;
+using GTA.Math;
+using GTA.Native;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using static GTA.Native.Function;
+
+namespace AirFleet {
+  /// <summary>
+  /// Escort that replays the leader's recorded state with a lag of 20 updates, at a fixed offset
+  /// from the leader.
+  /// </summary>
+  public class Wingman {
+    private List<float> _speedData = new List<float>();
+    /// <summary>
+    /// Index 0 holds offset world positions, 1 velocities and 2 rotations; all three are filled
+    /// together in Update.
+    /// </summary>
+    private List<Vector3>[] _locationData = new List<Vector3>[3];
+    private List<Quaternion> _rotationData = new List<Quaternion>();
+    private Ped _ped;
+    private Vehicle _vehicle;
+    private Vehicle _baseVehicle;
+    private Vector3 _position;
+    private Vector3 _offset;
+    private VehicleHash _vehicleType;
+    private LandingGearState _gearState;
+    private bool _smokeTrail;
+
+    public Vector3 Position {
+      get => _position;
+      set => _position = value;
+    }
+
+    public Ped Ped {
+      get => _ped;
+      set => _ped = value;
+    }
+
+    public Vehicle Vehicle {
+      get => _vehicle;
+      set => _vehicle = value;
+    }
+
+    public Vehicle BaseVehicle {
+      get => _baseVehicle;
+      set => _baseVehicle = value;
+    }
+
+    public bool SmokeTrail {
+      get => _smokeTrail;
+      set => _smokeTrail = value;
+    }
+
+
+    public Wingman(Vehicle baseVehicle, VehicleHash vehicleType, Vector3 offset, bool smokeTrail = false, PedHash pedHash = PedHash.Execwhitemale01GMY) {
+      _baseVehicle = baseVehicle;
+      _vehicleType = vehicleType;
+      _offset = offset;
+      // The start position is the offset applied in the leader's local space, so a negative X
+      // places the escort on the leader's left.
+      _position = _baseVehicle.GetOffsetInWorldCoords(_offset);
+      _vehicle = Scripts.CreateVehicle(_vehicleType, _position, true, _baseVehicle.Heading);
+      _ped = CreatePed(pedHash, _position);
+      _smokeTrail = smokeTrail;
+      _gearState = LandingGearState.Down;
+
+      _locationData[0] = new List<Vector3>();
+      _locationData[1] = new List<Vector3>();
+      _locationData[2] = new List<Vector3>();
+      _rotationData = new List<Quaternion>();
+    }
+
+    /// <summary>
+    /// Resolves the model name to a hash natively and then delegates to the main constructor.
+    /// </summary>
+    public Wingman(Vehicle baseVehicle, string vehicleType, Vector3 offset, bool smokeEnabled = false, PedHash pedHash = PedHash.Execwhitemale01GMY) : this(baseVehicle, (VehicleHash)Call<int>((Hash)(-3292914402564945716L), (InputArgument)vehicleType), offset, smokeEnabled, pedHash) { }
+
+    /// <summary>
+    /// Applies the snapshot from 20 updates back; nothing happens until more than 20 entries exist,
+    /// so escorts stay put for the first updates.
+    /// </summary>
+    private void UpdateLocation(bool onGround = false) {
+      foreach(var data in _locationData) {
+        // Wait until more than 20 entries are recorded, then drop the oldest one
+        if(data.Count <= 20)
+          return;
+        // The count check in the loop runs per list, but all lists grow in step, so either all are
+        // trimmed or none are.
+        data.RemoveAt(0);
+      }
+      // Also remove 1 from speed and rotation data
+      _speedData.RemoveAt(0);
+      _rotationData.RemoveAt(0);
+
+      // After trimming, each list holds 20 entries, so Count - 20 is always index 0, the oldest
+      // snapshot.
+      _vehicle.Speed = _speedData.ElementAt(_speedData.Count - 20);
+      _vehicle.Velocity = _locationData[1].ElementAt(_locationData[1].Count - 20);
+      _vehicle.Rotation = _locationData[2].ElementAt(_locationData[2].Count - 20);
+      _vehicle.Quaternion = _rotationData.ElementAt(_rotationData.Count - 20);
+      // Engine power scales with leader speed, e.g. 50 m/s gives a multiplier of 0.05.
+      _vehicle.EnginePowerMultiplier = _baseVehicle.Speed / 1000;
+      if(onGround) {
+        // On the ground the recorded X and Y are kept and Z is replaced by the ground height.
+        Scripts.GetGroundZfor3DCoord(_locationData[0].ElementAt(_locationData[0].Count - 20), out var result);
+        _vehicle.Position = result;
+      } else {
+        _vehicle.Position = _locationData[0].ElementAt(_locationData[0].Count - 20);
+      }
+    }
+
+    /// <summary>
+    /// Replays before recording, so the newest leader state is at least 20 updates away from being
+    /// applied.
+    /// </summary>
+    public void Update(bool onGround = false) {
+      UpdateLocation(onGround);
+      _speedData.Add(_baseVehicle.Speed);
+      _locationData[0].Add(_baseVehicle.GetOffsetInWorldCoords(_offset));
+      _locationData[1].Add(_baseVehicle.Velocity);
+      _locationData[2].Add(_baseVehicle.Rotation);
+      _rotationData.Add(_baseVehicle.Quaternion);
+
+      if(_smokeTrail)
+        PlaySmokeFX();
+
+      // Gear is mirrored every update so the escort follows each leader transition.
+      CheckLandingGear();
+    }
+
+    private Ped CreatePed(PedHash hash, Vector3 position) {
+      var model = new Model(hash);
+      if(!model.IsLoaded || !model.IsInCdImage)
+        model.Request(1000);
+      Ped ped = World.CreatePed(hash, position);
+      ped.RelationshipGroup = Game.Player.Character.RelationshipGroup;
+      ped.BlockPermanentEvents = true;
+      // Places the ped in the escort vehicle; seat -1 is the driver's seat.
+      Call((Hash)(-622889406250088899L), (InputArgument)ped.Handle, (InputArgument)_vehicle.Handle, (InputArgument)(-1));
+      return ped;
+    }
+
+    /// <summary>
+    /// Only the Opening and Closing states are forwarded; Down and Up leave the escort unchanged.
+    /// </summary>
+    private void CheckLandingGear() {
+      var baseState = (LandingGearState)Call<int>((Hash)(-7273526934352366387L), (InputArgument)_baseVehicle.Handle);
+      var vehicleState = (LandingGearState)Call<int>((Hash)(-7273526934352366387L), (InputArgument)_vehicle.Handle);
+      if(baseState == LandingGearState.Opening) {
+        Call((Hash)(-3474317542302947979L), (InputArgument)_vehicle.Handle, (InputArgument)0);
+      } else if(baseState == LandingGearState.Closing) {
+        Call((Hash)(-3474317542302947979L), (InputArgument)_vehicle.Handle, (InputArgument)1);
+      }
+
+      // This value is stored but never read within this class.
+      _gearState = baseState;
+    }
+
+    /// <summary>
+    /// The new vehicle is created without invincibility or the leader's heading, unlike the one
+    /// from the constructor.
+    /// </summary>
+    public void ChangeVehicleModel(VehicleHash newHash, bool updatePed = true) {
+      var curPos = _vehicle.Position;
+      _vehicle.Delete();
+      _vehicle = Scripts.CreateVehicle(newHash, curPos);
+      if(updatePed)
+        _ped.SetIntoVehicle(_vehicle, VehicleSeat.Driver);
+    }
+
+    /// <summary>
+    /// Blocks the script with zero-length waits until the weapon asset has loaded.
+    /// </summary>
+    public unsafe void FireWeapon(WeaponHash hash) {
+      if(hash == WeaponHash.Unarmed)
+        return;
+      if(!Call<bool>((Hash)3955096325251305710L, (InputArgument)(int)hash)) {
+        Call((Hash)6071771004139350467L, (InputArgument)(int)hash);
+        while(!Call<bool>((Hash)3955096325251305710L, (InputArgument)(int)hash))
+          GTA.Script.Wait(0);
+      }
+      Vector3 position;
+      position.X = 0.6826f;
+      position.Y = 1.6707f;
+      position.Z = 0.3711f;
+      // Fixed offset from the pilot ped, used as the shot's start point.
+      var vector3 = Call<Vector3>((Hash)1772715284438788168L, (InputArgument)_ped.Handle, (InputArgument)position.X, (InputArgument)position.Y, (InputArgument)position.Z);
+      var numArray = new float[6];
+      fixed(float* floatPtr = numArray) {
+        Call((Hash)7803898169126431682L, (InputArgument)_baseVehicle.GetPedOnSeat(VehicleSeat.Driver).Handle, (InputArgument)floatPtr);
+      }
+      // The native writes six floats with padding between them, so X, Y and Z are read from
+      // indices 0, 2 and 4.
+      Vector3 vector2 = new Vector3(numArray[0], numArray[2], numArray[4]);
+      // A zero vector means the leader has no aim target, so no shot is fired.
+      if(vector2 != new Vector3(0.0f, 0.0f, 0.0f)) {
+        Vector3 end = vector2;
+        Call((Hash)(-8757719191175270612L), (InputArgument)vector3.X, (InputArgument)vector3.Y, (InputArgument)vector3.Z, (InputArgument)end.X, (InputArgument)end.Y, (InputArgument)end.Z, (InputArgument)15, (InputArgument)1, (InputArgument)(int)hash, (InputArgument)_ped.Handle, (InputArgument)1, (InputArgument)1, (InputArgument)3.21283687E+09f);
+      }
+    }
+
+    private void PlaySmokeFX() {
+      // Asset and effect names must match, since the effect is looked up in the asset requested
+      // here.
+      const string ptfx = "scr_carsteal4";
+      const string effect = "scr_carsteal4_wheel_burnout";
+
+      if(!Call<bool>((Hash)(-8718333986571631532L), (InputArgument)ptfx)) {
+        Call((Hash)(-5184338789570016586L), (InputArgument)ptfx);
+      }
+      // Calculate offsets behind the vehicle
+      var pos1 = _vehicle.GetOffsetInWorldCoords(new Vector3(0.0f, -5f, 0));
+      var pos2 = _vehicle.GetOffsetInWorldCoords(new Vector3(-5f, -5f, 0));
+      var pos3 = _vehicle.GetOffsetInWorldCoords(new Vector3(5f, -5f, 0));
+
+      Call((Hash)7798175403732277905L, (InputArgument)ptfx);
+      // The colour is set just before the effects are started so that all three pick it up.
+      Call((Hash)2743882230916493922L, (InputArgument)200f, (InputArgument)0f, (InputArgument)0f);
+      Call<int>((Hash)2671361570822135507L, (InputArgument)effect, (InputArgument)pos1.X, (InputArgument)pos1.Y, (InputArgument)pos1.Z, (InputArgument)0, (InputArgument)0, (InputArgument)0, (InputArgument)1.0, (InputArgument)0, (InputArgument)0, (InputArgument)0);
+      Call<int>((Hash)2671361570822135507L, (InputArgument)effect, (InputArgument)pos2.X, (InputArgument)pos2.Y, (InputArgument)pos2.Z, (InputArgument)0, (InputArgument)0, (InputArgument)0, (InputArgument)1.0, (InputArgument)0, (InputArgument)0, (InputArgument)0);
+      Call<int>((Hash)2671361570822135507L, (InputArgument)effect, (InputArgument)pos3.X, (InputArgument)pos3.Y, (InputArgument)pos3.Z, (InputArgument)0, (InputArgument)0, (InputArgument)0, (InputArgument)1.0, (InputArgument)0, (InputArgument)0, (InputArgument)0);
+    }
+
+    /// <summary>
+    /// Tasks the pilot to land near a fixed airfield point; the escort is not removed from the list
+    /// and keeps being updated.
+    /// </summary>
+    public void LeaveFormation() {
+      var near = new Vector3(-1336f, -3044f, 13.9f);
+      Call<bool>((Hash)(-2115941754365708377L), (InputArgument)_ped.Handle, (InputArgument)_vehicle.Handle, (InputArgument)near.X, (InputArgument)near.Y, (InputArgument)near.Z, (InputArgument)60.0, (InputArgument)1, (InputArgument)_vehicle.Model.Hash, (InputArgument)1, (InputArgument)786603, (InputArgument)(-1));
+    }
+
+    /// <summary>
+    /// Order matters: the integer returned by the native is cast straight onto these values.
+    /// </summary>
+    public enum LandingGearState {
+      Down,
+      Closing,
+      Opening,
+      Up
+    }
+  }
+}
