@@ -281,9 +281,9 @@ namespace AirFleet
                     if (!_fleetMembers[i].Vehicle.IsDriveable)
                     {
                         _fleetMembers[i].Vehicle.MarkAsNoLongerNeeded();
-                        // After RemoveAt the next member shifts into index i, and the continue
-                        // then increments i, so that member is not updated this tick.
-                        _fleetMembers.RemoveAt(i);
+                        // After RemoveAt the next member shifts into index i, so i steps back
+                        // and that member is still updated this tick.
+                        _fleetMembers.RemoveAt(i--);
                         continue;
                     }
                     _fleetMembers[i].Update(gearUp);
