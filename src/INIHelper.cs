@@ -32,9 +32,7 @@ namespace AirFleet.Ini
                          string.Equals(text.Substring(0, equals).Trim(), key, StringComparison.OrdinalIgnoreCase))
                 {
                     T value;
-                    return Enum.TryParse(text.Substring(equals + 1).Trim(), true, out value) && Enum.IsDefined(typeof(T), value)
-                        ? value
-                        : defaultValue;
+                    return Enum.TryParse(text.Substring(equals + 1), true, out value) ? value : defaultValue;
                 }
             }
             return defaultValue;

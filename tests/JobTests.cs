@@ -41,15 +41,15 @@ namespace AirFleet.Tests
             Assert.DoesNotContain("Adder", list);
             Assert.DoesNotContain("Buzzard", list);
 
-            string picked = Do(GTA.Control.FrontendDown, GTA.Control.FrontendAccept);
-            Assert.Contains("subtitle: New Model: Luxor", picked);
+            string picked = Do(GTA.Control.FrontendDown, GTA.Control.FrontendAccept, GTA.Control.FrontendDown, GTA.Control.FrontendAccept);
+            Assert.Contains("subtitle: New Model: Hydra", picked);
             Assert.Single(Lines(picked.Substring(picked.LastIndexOf("==")), ""), x => x.Contains("[Tick]"));
-            Assert.Contains("> Luxor [Tick]", picked);
+            Assert.Contains("> Hydra [Tick]", picked);
 
             Do(GTA.Control.FrontendCancel, GTA.Control.FrontendCancel);
             Choose(ToggleFleet);
             Assert.Equal(At(0, 7, 0), Vehicles[0].Position);
-            Assert.Equal(new Model(VehicleHash.Luxor), Vehicles[0].Model);
+            Assert.Equal(new Model(VehicleHash.Hydra), Vehicles[0].Model);
         }
 
         [Fact]
