@@ -21,6 +21,18 @@ namespace AirFleet.Tests
             return lead;
         }
 
+        /// <summary>Updates the fleet that many times, the lead plane one further ahead each time.</summary>
+        private string Fly(Vehicle lead, int updates)
+        {
+            string shown = string.Empty;
+            for (int update = 0; update < updates; update++)
+            {
+                lead.Position += At(0, 1, 0);
+                shown += Tick();
+            }
+            return shown;
+        }
+
         private static string[] Lines(string shown, string start) => shown.Split('\n').Where(x => x.StartsWith(start)).ToArray();
 
         [Fact]
@@ -123,15 +135,9 @@ namespace AirFleet.Tests
         public void WingmenReplayTheLeaderTwentyUpdatesBackAtTheirOffsets()
         {
             Vehicle lead = FleetUp(100);
-            for (int update = 1; update <= 21; update++)
-            {
-                lead.Position = At(0, 7 + update, 100);
-                Tick();
-            }
+            Fly(lead, 21);
             Assert.Equal(At(-25, 7, 0), Vehicles[1].Position);
-
-            lead.Position = At(0, 29, 100);
-            Tick();
+            Fly(lead, 1);
             Assert.Equal(At(-25, 9, 100), Vehicles[1].Position);
 
             lead.Position = At(0, 29, 5);
@@ -150,17 +156,12 @@ namespace AirFleet.Tests
         public void AWingmanDroppedLeavesTheNextOneInStep()
         {
             Vehicle lead = FleetUp(100);
-            for (int update = 1; update <= 22; update++)
-            {
-                lead.Position = At(0, 7 + update, 100);
-                Tick();
-            }
+            Fly(lead, 22);
             Vehicle first = Vehicles[1], second = Vehicles[2];
             Assert.Equal(At(25, 9, 100), second.Position);
 
             first.Delete();
-            lead.Position = At(0, 30, 100);
-            Assert.Contains($"vehicle {first.Handle} (Lazer) released", Tick());
+            Assert.Contains($"vehicle {first.Handle} (Lazer) released", Fly(lead, 1));
             Assert.Equal(At(25, 10, 100), second.Position);
         }
 
