@@ -75,7 +75,7 @@ namespace GTA.Native
         private static unsafe object Native(Hash hash, InputArgument[] arguments)
         {
             object[] a = Array.ConvertAll(arguments, x => x.Value);
-            Entity entity = a.Length > 0 && a[0] is int handle ? World.Entities.Find(x => x.Handle == handle) : null;
+            Entity entity = a.Length > 0 ? Find(a[0]) : null;
             Vehicle vehicle = entity as Vehicle;
             switch (hash)
             {
@@ -89,7 +89,7 @@ namespace GTA.Native
                 case Hash.GET_HASH_KEY:
                     return HashKey((string)a[0]);
                 case Hash.SET_PED_INTO_VEHICLE:
-                    (entity as Ped)?.SetIntoVehicle((Vehicle)World.Entities.Find(x => x.Handle == (int)a[1]), (VehicleSeat)(int)a[2]);
+                    (entity as Ped)?.SetIntoVehicle(Find(a[1]) as Vehicle, (VehicleSeat)(int)a[2]);
                     break;
                 case Hash.GET_LANDING_GEAR_STATE:
                     return vehicle?.LandingGear;
@@ -137,7 +137,7 @@ namespace GTA.Native
                     World.Show("notification: " + _notification);
                     break;
                 case Hash.IS_PED_SHOOTING:
-                    return entity != null && entity == World.Player && GameSide.Shooting;
+                    return entity == World.Player && GameSide.Shooting;
                 case Hash.GET_ENTITY_BONE_INDEX_BY_NAME:
                     return entity == null ? null : (object)0;
                 case Hash.GET_WORLD_POSITION_OF_ENTITY_BONE:
@@ -150,6 +150,9 @@ namespace GTA.Native
             }
             return null;
         }
+
+        /// <summary>The existing entity with that handle, or null.</summary>
+        private static Entity Find(object handle) => handle is int value ? World.Entities.Find(x => x.Handle == value) : null;
 
         private static Vector3 At(object[] a, int index) => new Vector3(Convert.ToSingle(a[index]), Convert.ToSingle(a[index + 1]), Convert.ToSingle(a[index + 2]));
     }
