@@ -66,8 +66,8 @@ namespace AirFleet
         public void InitializeFleet()
         {
             // Returns when members already exist or there is no base vehicle, so a repeat call
-            // adds no second formation; a list of exactly one member still passes this check.
-            if (_fleetMembers.Count() > 1 || _baseVehicle == null)
+            // adds no second formation.
+            if (_fleetMembers.Count() > 0 || _baseVehicle == null)
                 return;
 
             // Only the second bounding-box vector is used, scaled by five into radius, which
@@ -299,14 +299,15 @@ namespace AirFleet
         }
 
         /// <summary>
-        /// With no members only the stored model changes, for the next InitializeFleet; with
-        /// members each wingman swaps its own vehicle and _fleetModel stays as it was.
+        /// The stored model changes, for the next InitializeFleet; with members each wingman also
+        /// swaps its own vehicle.
         /// </summary>
         public void SetFleetModel(VehicleHash hash)
         {
             if (_fleetMembers.Count() < 1) _fleetModel = hash;
             else
             {
+                _fleetModel = hash;
                 foreach (Wingman wingman in _fleetMembers)
                 {
                     wingman.ChangeVehicleModel(hash, wingman.Ped.Exists());
@@ -335,9 +336,8 @@ namespace AirFleet
 
         public void SetFleetSize(FleetSize size)
         {
-            // Size applies only when the fleet is built; a fleet of exactly one member still lets
-            // it change.
-            if (_fleetMembers.Count() > 1)
+            // Size applies only when the fleet is built, so it changes only while no member exists.
+            if (_fleetMembers.Count() > 0)
             {
                 UI.ShowSubtitle("Fleet must be disabled to change size.");
                 return;

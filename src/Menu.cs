@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using GTA;
 using GTA.Native;
@@ -35,8 +36,8 @@ namespace AirFleet
 
             _baseModelMenu = new UIMenu("Select Base Plane", string.Empty);
             _fleetModelMenu = new UIMenu("Select Fleet Plane", string.Empty);
-            // The version text has trailing dots and zeros trimmed.
-            _mainMenu = new UIMenu($"Airfleet {Assembly.GetExecutingAssembly().GetName().Version.ToString().TrimEnd('.', '0')}", string.Empty);
+            // The version text has its trailing zero parts trimmed.
+            _mainMenu = new UIMenu($"Airfleet {Regex.Replace(Assembly.GetExecutingAssembly().GetName().Version.ToString(), @"(\.0)+$", string.Empty)}", string.Empty);
 
             _mainMenu.OnItemSelect += OnItemSelect;
             _mainMenu.OnListChange += OnListChanged;

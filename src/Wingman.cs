@@ -215,11 +215,15 @@ namespace AirFleet {
       var pos2 = _vehicle.GetOffsetInWorldCoords(new Vector3(-5f, -5f, 0));
       var pos3 = _vehicle.GetOffsetInWorldCoords(new Vector3(5f, -5f, 0));
 
+      // The asset and colour apply to the next effect started alone, so both are set before each.
       Call((Hash)7798175403732277905L, (InputArgument)ptfx);
-      // The colour is set just before the effects are started so that all three pick it up.
       Call((Hash)2743882230916493922L, (InputArgument)200f, (InputArgument)0f, (InputArgument)0f);
       Call<int>((Hash)2671361570822135507L, (InputArgument)effect, (InputArgument)pos1.X, (InputArgument)pos1.Y, (InputArgument)pos1.Z, (InputArgument)0, (InputArgument)0, (InputArgument)0, (InputArgument)1.0, (InputArgument)0, (InputArgument)0, (InputArgument)0);
+      Call((Hash)7798175403732277905L, (InputArgument)ptfx);
+      Call((Hash)2743882230916493922L, (InputArgument)200f, (InputArgument)0f, (InputArgument)0f);
       Call<int>((Hash)2671361570822135507L, (InputArgument)effect, (InputArgument)pos2.X, (InputArgument)pos2.Y, (InputArgument)pos2.Z, (InputArgument)0, (InputArgument)0, (InputArgument)0, (InputArgument)1.0, (InputArgument)0, (InputArgument)0, (InputArgument)0);
+      Call((Hash)7798175403732277905L, (InputArgument)ptfx);
+      Call((Hash)2743882230916493922L, (InputArgument)200f, (InputArgument)0f, (InputArgument)0f);
       Call<int>((Hash)2671361570822135507L, (InputArgument)effect, (InputArgument)pos3.X, (InputArgument)pos3.Y, (InputArgument)pos3.Z, (InputArgument)0, (InputArgument)0, (InputArgument)0, (InputArgument)1.0, (InputArgument)0, (InputArgument)0, (InputArgument)0);
     }
 

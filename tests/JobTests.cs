@@ -76,6 +76,9 @@ namespace AirFleet.Tests
             Assert.Equal(4, Vehicles.Count(x => x.Model == VehicleHash.Luxor));
             Assert.Equal(0, Vehicles.Count(x => x.Model == VehicleHash.CargoPlane));
             Assert.True(Vehicles.Where(x => x.Model == VehicleHash.Luxor).All(x => x.GetPedOnSeat(VehicleSeat.Driver) != null));
+
+            Choose(ToggleFleet, GTA.Control.FrontendAccept, GTA.Control.FrontendAccept);
+            Assert.Equal(4, Vehicles.Count(x => x.Model == VehicleHash.Luxor));
         }
 
         [Fact]
@@ -102,7 +105,7 @@ namespace AirFleet.Tests
         {
             FleetUp(100);
             Assert.Contains("subtitle: Smoke True", Choose(SmokeTrail));
-            Assert.Equal(12, Lines(Tick(), "effect: scr_carsteal4_wheel_burnout at").Length);
+            Assert.Equal(12, Lines(Tick(), "effect: scr_carsteal4_wheel_burnout from scr_carsteal4 in colour (200, 0, 0) at").Length);
             Assert.Equal(12, Lines(Tick(), "effect: ").Length);
         }
 

@@ -48,6 +48,10 @@ namespace GTA.Native
 
         private static string _notification;
 
+        /// <summary>The asset and colour set for the next effect started, and for that one alone.</summary>
+        private static object _effectAsset;
+        private static Vector3 _effectColour;
+
         public static void Call(Hash hash, params InputArgument[] arguments) => Native(hash, arguments);
 
         public static T Call<T>(Hash hash, params InputArgument[] arguments)
@@ -120,8 +124,18 @@ namespace GTA.Native
                 case Hash.SHOOT_SINGLE_BULLET_BETWEEN_COORDS:
                     World.Show($"shot: {(WeaponHash)(int)a[8]} from {At(a, 0)} to {At(a, 3)}");
                     break;
+                case Hash.USE_PARTICLE_FX_ASSET:
+                    _effectAsset = a[0];
+                    break;
+                case Hash.SET_PARTICLE_FX_NON_LOOPED_COLOUR:
+                    _effectColour = At(a, 0);
+                    break;
                 case Hash.START_PARTICLE_FX_NON_LOOPED_AT_COORD:
-                    World.Show($"effect: {a[0]} at {At(a, 1)}");
+                    // An effect is found only in a loaded asset set for it; otherwise none starts.
+                    if (World.Loaded.Contains(_effectAsset))
+                        World.Show($"effect: {a[0]} from {_effectAsset} in colour {_effectColour} at {At(a, 1)}");
+                    _effectAsset = null;
+                    _effectColour = default(Vector3);
                     break;
                 case Hash.TASK_VEHICLE_DRIVE_TO_COORD:
                     if (entity != null)
