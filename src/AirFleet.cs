@@ -304,10 +304,9 @@ namespace AirFleet
         /// </summary>
         public void SetFleetModel(VehicleHash hash)
         {
-            if (_fleetMembers.Count() < 1) _fleetModel = hash;
-            else
+            _fleetModel = hash;
+            if (_fleetMembers.Count() > 0)
             {
-                _fleetModel = hash;
                 foreach (Wingman wingman in _fleetMembers)
                 {
                     wingman.ChangeVehicleModel(hash, wingman.Ped.Exists());
