@@ -17,12 +17,7 @@ namespace AirFleet {
     /// </summary>
     public static void GetGroundZfor3DCoord(Vector3 coord, out Vector3 result) {
       var outputArgument = new OutputArgument();
-      Call<bool>((Hash)(-3961294264522207957L), new InputArgument[4] {
-         coord.X,
-         coord.Y,
-         coord.Z,
-         outputArgument
-      });
+      Call<bool>((Hash)(-3961294264522207957L), coord.X, coord.Y, coord.Z, outputArgument);
       result = new Vector3(coord.X, coord.Y, outputArgument.GetResult<float>());
     }
 
@@ -32,9 +27,7 @@ namespace AirFleet {
     /// </summary>
     public static List<VehicleHash> GetPlaneModels() {
       return (from VehicleHash x in Enum.GetValues(typeof(VehicleHash))
-              where Call<bool>((Hash)(-6875718224626081570L), new InputArgument[1] {
-                (InputArgument)(int)x
-              })
+              where Call<bool>((Hash)(-6875718224626081570L), (int)x)
               select x).ToList();
     }
 
@@ -48,8 +41,8 @@ namespace AirFleet {
         model.Request(1000);
       // The vehicle is created at the given position and its heading is applied afterwards rather
       // than passed in here.
-      var vehicle = Call<Vehicle>((Hash)(-5821517341465226832L), (InputArgument)model.Hash, (InputArgument)position.X, (InputArgument)position.Y, (InputArgument)position.Z, (InputArgument)0, (InputArgument)0, (InputArgument)0);
-      Call((Hash)2980682187891773776L, (InputArgument)vehicle.Handle, (InputArgument)true);
+      var vehicle = Call<Vehicle>((Hash)(-5821517341465226832L), model.Hash, position.X, position.Y, position.Z, 0, 0, 0);
+      Call((Hash)2980682187891773776L, vehicle.Handle, true);
       vehicle.IsInvincible = invincible;
       vehicle.Heading = heading;
       vehicle.SirenActive = siren;
@@ -59,7 +52,7 @@ namespace AirFleet {
 
     public static Vehicle CreateVehicle(Model vehicletype, Vector3 position) {
       vehicletype.Request(1000);
-      var vehicle = Call<Vehicle>((Hash)(-5821517341465226832L), (InputArgument)vehicletype.Hash, (InputArgument)position.X, (InputArgument)position.Y, (InputArgument)position.Z, (InputArgument)0, (InputArgument)0, (InputArgument)0);
+      var vehicle = Call<Vehicle>((Hash)(-5821517341465226832L), vehicletype.Hash, position.X, position.Y, position.Z, 0, 0, 0);
       vehicle.EngineRunning = true;
       return vehicle;
     }
@@ -71,14 +64,14 @@ namespace AirFleet {
     public static void RemoveVehicles(Vector3 position) {
       // When the player is on foot the null-conditional gives null, so no handle matches and every
       // vehicle is deleted.
-      World.GetAllVehicles().Where((x => x.Handle != Game.Player.Character.CurrentVehicle?.Handle)).ToList().ForEach((x => x.Delete()));
-      Call((Hash)(-6525995189862165600L), (InputArgument)position.X, (InputArgument)position.Y, (InputArgument)position.Z, (InputArgument)100.0, (InputArgument)1, (InputArgument)0, (InputArgument)0, (InputArgument)0);
+      World.GetAllVehicles().Where(x => x.Handle != Game.Player.Character.CurrentVehicle?.Handle).ToList().ForEach(x => x.Delete());
+      Call((Hash)(-6525995189862165600L), position.X, position.Y, position.Z, 100.0, 1, 0, 0, 0);
     }
 
     public static Vehicle CreateVehicle(string vehicletype, Vector3 position) {
       var model = new Model(vehicletype);
       model.Request(1000);
-      var vehicle = Function.Call<Vehicle>((Hash)(-5821517341465226832L), (InputArgument)model.Hash, (InputArgument)position.X, (InputArgument)position.Y, (InputArgument)position.Z, (InputArgument)0, (InputArgument)0, (InputArgument)0);
+      var vehicle = Function.Call<Vehicle>((Hash)(-5821517341465226832L), model.Hash, position.X, position.Y, position.Z, 0, 0, 0);
       vehicle.EngineRunning = true;
       return vehicle;
     }
@@ -88,10 +81,10 @@ namespace AirFleet {
     /// name is used for both texture arguments.
     /// </summary>
     public static void NotifyWithIcon(string text, string icon) {
-      Call((Hash)2316831480196236324L, (InputArgument)"STRING");
-      Call((Hash)7789129354908300458L, (InputArgument)text);
-      Call((Hash)2075484565200204495L, (InputArgument)icon, (InputArgument)icon, (InputArgument)false, (InputArgument)4, (InputArgument)"Airfleet", (InputArgument)"");
-      Call((Hash)3375311854262816803L, (InputArgument)false, (InputArgument)true);
+      Call((Hash)2316831480196236324L, "STRING");
+      Call((Hash)7789129354908300458L, text);
+      Call((Hash)2075484565200204495L, icon, icon, false, 4, "Airfleet", "");
+      Call((Hash)3375311854262816803L, false, true);
     }
   }
 }

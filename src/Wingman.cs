@@ -75,7 +75,7 @@ namespace AirFleet {
     /// <summary>
     /// Resolves the model name to a hash natively and then delegates to the main constructor.
     /// </summary>
-    public Wingman(Vehicle baseVehicle, string vehicleType, Vector3 offset, bool smokeEnabled = false, PedHash pedHash = PedHash.Execwhitemale01GMY) : this(baseVehicle, (VehicleHash)Call<int>((Hash)(-3292914402564945716L), (InputArgument)vehicleType), offset, smokeEnabled, pedHash) { }
+    public Wingman(Vehicle baseVehicle, string vehicleType, Vector3 offset, bool smokeEnabled = false, PedHash pedHash = PedHash.Execwhitemale01GMY) : this(baseVehicle, (VehicleHash)Call<int>((Hash)(-3292914402564945716L), vehicleType), offset, smokeEnabled, pedHash) { }
 
     /// <summary>
     /// Applies the snapshot from 20 updates back; nothing happens until more than 20 entries exist,
@@ -138,7 +138,7 @@ namespace AirFleet {
       ped.RelationshipGroup = Game.Player.Character.RelationshipGroup;
       ped.BlockPermanentEvents = true;
       // Places the ped in the escort vehicle; seat -1 is the driver's seat.
-      Call((Hash)(-622889406250088899L), (InputArgument)ped.Handle, (InputArgument)_vehicle.Handle, (InputArgument)(-1));
+      Call((Hash)(-622889406250088899L), ped.Handle, _vehicle.Handle, -1);
       return ped;
     }
 
@@ -146,12 +146,12 @@ namespace AirFleet {
     /// Only the Opening and Closing states are forwarded; Down and Up leave the escort unchanged.
     /// </summary>
     private void CheckLandingGear() {
-      var baseState = (LandingGearState)Call<int>((Hash)(-7273526934352366387L), (InputArgument)_baseVehicle.Handle);
-      var vehicleState = (LandingGearState)Call<int>((Hash)(-7273526934352366387L), (InputArgument)_vehicle.Handle);
+      var baseState = (LandingGearState)Call<int>((Hash)(-7273526934352366387L), _baseVehicle.Handle);
+      var vehicleState = (LandingGearState)Call<int>((Hash)(-7273526934352366387L), _vehicle.Handle);
       if(baseState == LandingGearState.Opening) {
-        Call((Hash)(-3474317542302947979L), (InputArgument)_vehicle.Handle, (InputArgument)0);
+        Call((Hash)(-3474317542302947979L), _vehicle.Handle, 0);
       } else if(baseState == LandingGearState.Closing) {
-        Call((Hash)(-3474317542302947979L), (InputArgument)_vehicle.Handle, (InputArgument)1);
+        Call((Hash)(-3474317542302947979L), _vehicle.Handle, 1);
       }
 
       // This value is stored but never read within this class.
@@ -176,9 +176,9 @@ namespace AirFleet {
     public unsafe void FireWeapon(WeaponHash hash) {
       if(hash == WeaponHash.Unarmed)
         return;
-      if(!Call<bool>((Hash)3955096325251305710L, (InputArgument)(int)hash)) {
-        Call((Hash)6071771004139350467L, (InputArgument)(int)hash);
-        while(!Call<bool>((Hash)3955096325251305710L, (InputArgument)(int)hash))
+      if(!Call<bool>((Hash)3955096325251305710L, (int)hash)) {
+        Call((Hash)6071771004139350467L, (int)hash);
+        while(!Call<bool>((Hash)3955096325251305710L, (int)hash))
           GTA.Script.Wait(0);
       }
       Vector3 position;
@@ -186,10 +186,10 @@ namespace AirFleet {
       position.Y = 1.6707f;
       position.Z = 0.3711f;
       // Fixed offset from the pilot ped, used as the shot's start point.
-      var vector3 = Call<Vector3>((Hash)1772715284438788168L, (InputArgument)_ped.Handle, (InputArgument)position.X, (InputArgument)position.Y, (InputArgument)position.Z);
+      var vector3 = Call<Vector3>((Hash)1772715284438788168L, _ped.Handle, position.X, position.Y, position.Z);
       var numArray = new float[6];
       fixed(float* floatPtr = numArray) {
-        Call((Hash)7803898169126431682L, (InputArgument)_baseVehicle.GetPedOnSeat(VehicleSeat.Driver).Handle, (InputArgument)floatPtr);
+        Call((Hash)7803898169126431682L, _baseVehicle.GetPedOnSeat(VehicleSeat.Driver).Handle, floatPtr);
       }
       // The native writes six floats with padding between them, so X, Y and Z are read from
       // indices 0, 2 and 4.
@@ -197,7 +197,7 @@ namespace AirFleet {
       // A zero vector means the leader has no aim target, so no shot is fired.
       if(vector2 != new Vector3(0.0f, 0.0f, 0.0f)) {
         Vector3 end = vector2;
-        Call((Hash)(-8757719191175270612L), (InputArgument)vector3.X, (InputArgument)vector3.Y, (InputArgument)vector3.Z, (InputArgument)end.X, (InputArgument)end.Y, (InputArgument)end.Z, (InputArgument)15, (InputArgument)1, (InputArgument)(int)hash, (InputArgument)_ped.Handle, (InputArgument)1, (InputArgument)1, (InputArgument)3.21283687E+09f);
+        Call((Hash)(-8757719191175270612L), vector3.X, vector3.Y, vector3.Z, end.X, end.Y, end.Z, 15, 1, (int)hash, _ped.Handle, 1, 1, 3.21283687E+09f);
       }
     }
 
@@ -207,8 +207,8 @@ namespace AirFleet {
       const string ptfx = "scr_carsteal4";
       const string effect = "scr_carsteal4_wheel_burnout";
 
-      if(!Call<bool>((Hash)(-8718333986571631532L), (InputArgument)ptfx)) {
-        Call((Hash)(-5184338789570016586L), (InputArgument)ptfx);
+      if(!Call<bool>((Hash)(-8718333986571631532L), ptfx)) {
+        Call((Hash)(-5184338789570016586L), ptfx);
       }
       // Calculate offsets behind the vehicle
       var pos1 = _vehicle.GetOffsetInWorldCoords(new Vector3(0.0f, -5f, 0));
@@ -216,15 +216,15 @@ namespace AirFleet {
       var pos3 = _vehicle.GetOffsetInWorldCoords(new Vector3(5f, -5f, 0));
 
       // The asset and colour apply to the next effect started alone, so both are set before each.
-      Call((Hash)7798175403732277905L, (InputArgument)ptfx);
-      Call((Hash)2743882230916493922L, (InputArgument)200f, (InputArgument)0f, (InputArgument)0f);
-      Call<int>((Hash)2671361570822135507L, (InputArgument)effect, (InputArgument)pos1.X, (InputArgument)pos1.Y, (InputArgument)pos1.Z, (InputArgument)0, (InputArgument)0, (InputArgument)0, (InputArgument)1.0, (InputArgument)0, (InputArgument)0, (InputArgument)0);
-      Call((Hash)7798175403732277905L, (InputArgument)ptfx);
-      Call((Hash)2743882230916493922L, (InputArgument)200f, (InputArgument)0f, (InputArgument)0f);
-      Call<int>((Hash)2671361570822135507L, (InputArgument)effect, (InputArgument)pos2.X, (InputArgument)pos2.Y, (InputArgument)pos2.Z, (InputArgument)0, (InputArgument)0, (InputArgument)0, (InputArgument)1.0, (InputArgument)0, (InputArgument)0, (InputArgument)0);
-      Call((Hash)7798175403732277905L, (InputArgument)ptfx);
-      Call((Hash)2743882230916493922L, (InputArgument)200f, (InputArgument)0f, (InputArgument)0f);
-      Call<int>((Hash)2671361570822135507L, (InputArgument)effect, (InputArgument)pos3.X, (InputArgument)pos3.Y, (InputArgument)pos3.Z, (InputArgument)0, (InputArgument)0, (InputArgument)0, (InputArgument)1.0, (InputArgument)0, (InputArgument)0, (InputArgument)0);
+      Call((Hash)7798175403732277905L, ptfx);
+      Call((Hash)2743882230916493922L, 200f, 0f, 0f);
+      Call<int>((Hash)2671361570822135507L, effect, pos1.X, pos1.Y, pos1.Z, 0, 0, 0, 1.0, 0, 0, 0);
+      Call((Hash)7798175403732277905L, ptfx);
+      Call((Hash)2743882230916493922L, 200f, 0f, 0f);
+      Call<int>((Hash)2671361570822135507L, effect, pos2.X, pos2.Y, pos2.Z, 0, 0, 0, 1.0, 0, 0, 0);
+      Call((Hash)7798175403732277905L, ptfx);
+      Call((Hash)2743882230916493922L, 200f, 0f, 0f);
+      Call<int>((Hash)2671361570822135507L, effect, pos3.X, pos3.Y, pos3.Z, 0, 0, 0, 1.0, 0, 0, 0);
     }
 
     /// <summary>
@@ -233,7 +233,7 @@ namespace AirFleet {
     /// </summary>
     public void LeaveFormation() {
       var near = new Vector3(-1336f, -3044f, 13.9f);
-      Call<bool>((Hash)(-2115941754365708377L), (InputArgument)_ped.Handle, (InputArgument)_vehicle.Handle, (InputArgument)near.X, (InputArgument)near.Y, (InputArgument)near.Z, (InputArgument)60.0, (InputArgument)1, (InputArgument)_vehicle.Model.Hash, (InputArgument)1, (InputArgument)786603, (InputArgument)(-1));
+      Call<bool>((Hash)(-2115941754365708377L), _ped.Handle, _vehicle.Handle, near.X, near.Y, near.Z, 60.0, 1, _vehicle.Model.Hash, 1, 786603, -1);
     }
 
     /// <summary>
