@@ -181,23 +181,19 @@ namespace AirFleet {
         while(!Call<bool>((Hash)3955096325251305710L, (int)hash))
           GTA.Script.Wait(0);
       }
-      Vector3 position;
-      position.X = 0.6826f;
-      position.Y = 1.6707f;
-      position.Z = 0.3711f;
+      var startOffset = new Vector3(0.6826f, 1.6707f, 0.3711f);
       // Fixed offset from the pilot ped, used as the shot's start point.
-      var vector3 = Call<Vector3>((Hash)1772715284438788168L, _ped.Handle, position.X, position.Y, position.Z);
-      var numArray = new float[6];
-      fixed(float* floatPtr = numArray) {
-        Call((Hash)7803898169126431682L, _baseVehicle.GetPedOnSeat(VehicleSeat.Driver).Handle, floatPtr);
+      var start = Call<Vector3>((Hash)1772715284438788168L, _ped.Handle, startOffset.X, startOffset.Y, startOffset.Z);
+      var impact = new float[6];
+      fixed(float* impactPtr = impact) {
+        Call((Hash)7803898169126431682L, _baseVehicle.GetPedOnSeat(VehicleSeat.Driver).Handle, impactPtr);
       }
       // The native writes six floats with padding between them, so X, Y and Z are read from
       // indices 0, 2 and 4.
-      Vector3 vector2 = new Vector3(numArray[0], numArray[2], numArray[4]);
+      Vector3 target = new Vector3(impact[0], impact[2], impact[4]);
       // A zero vector means the leader has no aim target, so no shot is fired.
-      if(vector2 != new Vector3(0.0f, 0.0f, 0.0f)) {
-        Vector3 end = vector2;
-        Call((Hash)(-8757719191175270612L), vector3.X, vector3.Y, vector3.Z, end.X, end.Y, end.Z, 15, 1, (int)hash, _ped.Handle, 1, 1, 3.21283687E+09f);
+      if(target != new Vector3(0.0f, 0.0f, 0.0f)) {
+        Call((Hash)(-8757719191175270612L), start.X, start.Y, start.Z, target.X, target.Y, target.Z, 15, 1, (int)hash, _ped.Handle, 1, 1, 3.21283687E+09f);
       }
     }
 
