@@ -52,12 +52,12 @@ namespace AirFleet
 
         #endregion
 
-        public AirFleet(Vehicle baseVehicle, VehicleHash _fleetModel, FleetSize size, bool smokeTrails = false)
+        public AirFleet(Vehicle baseVehicle, VehicleHash fleetModel, FleetSize size, bool smokeTrails = false)
         {
             _fleetMembers = new List<Wingman>();
 
             _baseVehicle = baseVehicle;
-            this._fleetModel = _fleetModel;
+            _fleetModel = fleetModel;
             _fleetWeapon = WeaponHash.Unarmed;
             _smokeTrails = smokeTrails;
             _size = size;
@@ -72,8 +72,8 @@ namespace AirFleet
 
             // Only the second bounding-box vector is used, scaled by five into radius, which
             // nothing below reads.
-            Tuple<Vector3, Vector3> _bbDimensions = Utils.GetDimensions(_fleetModel);
-            Vector3 radius = _bbDimensions.Item2*5;
+            Tuple<Vector3, Vector3> dimensions = Utils.GetDimensions(_fleetModel);
+            Vector3 radius = dimensions.Item2*5;
 
             // Heavy fleet models get the widest offsets, up to 300 to each side, whatever the base
             // vehicle is.
@@ -272,7 +272,7 @@ namespace AirFleet
                 Vector3 rightGearUpCoord = Function.Call<Vector3>(Hash.GET_WORLD_POSITION_OF_ENTITY_BONE, _baseVehicle.Handle, rightGearUp);
                 // True when either gear bone is within 10 units of that point, that is, near the
                 // ground; the value is passed on to each wingman as is.
-                bool gearUp = (leftGearUpCoord.DistanceTo(groundZ) < 10 || rightGearUpCoord.DistanceTo(groundZ) < 10);
+                bool onGround = (leftGearUpCoord.DistanceTo(groundZ) < 10 || rightGearUpCoord.DistanceTo(groundZ) < 10);
 
                 for (int i = 0; i < _fleetMembers.Count; i++)
                 {
@@ -286,7 +286,7 @@ namespace AirFleet
                         _fleetMembers.RemoveAt(i--);
                         continue;
                     }
-                    _fleetMembers[i].Update(gearUp);
+                    _fleetMembers[i].Update(onGround);
                 }
 
                 // Wingmen fire on each tick the player's ped is shooting, using the weapon chosen
