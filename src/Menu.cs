@@ -160,13 +160,13 @@ namespace AirFleet
                 {
                     // The list stores boxed enums as dynamic, so the value is bound to the enum
                     // overload at run time.
-                    dynamic selectedIndex = selectedItem.IndexToItem(index);
-                    _mainFleet.SetFleetSize(selectedIndex);
+                    dynamic selectedValue = selectedItem.IndexToItem(index);
+                    _mainFleet.SetFleetSize(selectedValue);
                 }
                 else if (selectedItem == sender.MenuItems[3])
                 {
-                    dynamic selectedIndex = selectedItem.IndexToItem(index);
-                    _mainFleet.SetFleetWeapon(selectedIndex);
+                    dynamic selectedValue = selectedItem.IndexToItem(index);
+                    _mainFleet.SetFleetWeapon(selectedValue);
                 }
             }
         }
