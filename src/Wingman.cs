@@ -137,8 +137,8 @@ namespace AirFleet {
       Ped ped = World.CreatePed(hash, position);
       ped.RelationshipGroup = Game.Player.Character.RelationshipGroup;
       ped.BlockPermanentEvents = true;
-      // Places the ped in the escort vehicle; seat -1 is the driver's seat.
-      Call((Hash)(-622889406250088899L), ped.Handle, _vehicle.Handle, -1);
+      // Places the ped in the escort vehicle's driver's seat.
+      Call((Hash)(-622889406250088899L), ped.Handle, _vehicle.Handle, (int)VehicleSeat.Driver);
       return ped;
     }
 
@@ -149,9 +149,9 @@ namespace AirFleet {
       var baseState = (LandingGearState)Call<int>((Hash)(-7273526934352366387L), _baseVehicle.Handle);
       var vehicleState = (LandingGearState)Call<int>((Hash)(-7273526934352366387L), _vehicle.Handle);
       if(baseState == LandingGearState.Opening) {
-        Call((Hash)(-3474317542302947979L), _vehicle.Handle, 0);
+        Call((Hash)(-3474317542302947979L), _vehicle.Handle, (int)LandingGearState.Down);
       } else if(baseState == LandingGearState.Closing) {
-        Call((Hash)(-3474317542302947979L), _vehicle.Handle, 1);
+        Call((Hash)(-3474317542302947979L), _vehicle.Handle, (int)LandingGearState.Closing);
       }
 
       // This value is stored but never read within this class.
