@@ -212,15 +212,11 @@ namespace AirFleet {
       var pos3 = _vehicle.GetOffsetInWorldCoords(new Vector3(5f, -5f, 0));
 
       // The asset and colour apply to the next effect started alone, so both are set before each.
-      Call((Hash)7798175403732277905L, ptfx);
-      Call((Hash)2743882230916493922L, 200f, 0f, 0f);
-      Call<int>((Hash)2671361570822135507L, effect, pos1.X, pos1.Y, pos1.Z, 0, 0, 0, 1.0, 0, 0, 0);
-      Call((Hash)7798175403732277905L, ptfx);
-      Call((Hash)2743882230916493922L, 200f, 0f, 0f);
-      Call<int>((Hash)2671361570822135507L, effect, pos2.X, pos2.Y, pos2.Z, 0, 0, 0, 1.0, 0, 0, 0);
-      Call((Hash)7798175403732277905L, ptfx);
-      Call((Hash)2743882230916493922L, 200f, 0f, 0f);
-      Call<int>((Hash)2671361570822135507L, effect, pos3.X, pos3.Y, pos3.Z, 0, 0, 0, 1.0, 0, 0, 0);
+      foreach(var pos in new[] { pos1, pos2, pos3 }) {
+        Call((Hash)7798175403732277905L, ptfx);
+        Call((Hash)2743882230916493922L, 200f, 0f, 0f);
+        Call<int>((Hash)2671361570822135507L, effect, pos.X, pos.Y, pos.Z, 0, 0, 0, 1.0, 0, 0, 0);
+      }
     }
 
     /// <summary>
