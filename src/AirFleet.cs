@@ -299,18 +299,15 @@ namespace AirFleet
         }
 
         /// <summary>
-        /// The stored model changes, for the next InitializeFleet; with members each wingman also
-        /// swaps its own vehicle.
+        /// The stored model changes, for the next InitializeFleet; each wingman flying also swaps
+        /// its own vehicle.
         /// </summary>
         public void SetFleetModel(VehicleHash hash)
         {
             _fleetModel = hash;
-            if (_fleetMembers.Count() > 0)
+            foreach (Wingman wingman in _fleetMembers)
             {
-                foreach (Wingman wingman in _fleetMembers)
-                {
-                    wingman.ChangeVehicleModel(hash, wingman.Ped.Exists());
-                }
+                wingman.ChangeVehicleModel(hash, wingman.Ped.Exists());
             }
 
             UI.ShowSubtitle($"New Model: {Enum.GetName(typeof(VehicleHash), hash)}");
